@@ -1,0 +1,130 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using Microsoft.VisualBasic;
+
+namespace TelnoTia
+{
+/// <summary>
+/// Hidden window that receives WM_COPYDATA commands and passes them on to the add-in module.
+/// </summary>
+public class FrmMsgReceiver : Form
+    {
+
+        public AddinModule AddIn;
+
+        private System.ComponentModel.IContainer components = null;
+
+        public FrmMsgReceiver()
+        {
+            InitializeComponent();
+            // Showing the form once and hiding it again makes sure the window handle exists, so
+            // the window can receive messages without being seen.
+            this.Visible = true;
+            this.Visible = false;
+        }
+        protected override void WndProc(ref Message m)
+        {
+        try
+        {
+            // 0x4A is WM_COPYDATA. All other messages go to the base WndProc.
+            if (m.Msg == 0x4A)
+                {
+                    //CopyDataStruct received from the extension or the menu add-in
+                    MsgHelper.COPYDATASTRUCT CD = new MsgHelper.COPYDATASTRUCT();
+                    Type CDType = CD.GetType();
+                    CD = (MsgHelper.COPYDATASTRUCT)m.GetLParam(CDType);
+                    IntPtr userType = CD.dwData;
+                    string receivedString = CD.lpData;
+                    // The command number is read from dwData. WParam only has to fall in the 100
+                    // to 118 range.
+                    if (((int)m.WParam) >= 100 && ((int)m.WParam) <= 118)
+                    {
+                        // The string must start with this fixed GUID and be longer than it.
+                        // Otherwise the message is ignored.
+                        if (receivedString.Length > "9613F876-C037-4B55-B10B-6B9E72714AD1".Length && receivedString.Substring(0, "9613F876-C037-4B55-B10B-6B9E72714AD1".Length) == "9613F876-C037-4B55-B10B-6B9E72714AD1")
+                        {
+                            // Element 0 is the GUID prefix. The cases below read fixed positions,
+                            // and a short array throws an exception that the outer catch swallows.
+                            string[] metadataStrArray = receivedString.Split(new[] { ',' }); // MessageParameters;
+                            switch(((int)userType))
+                            {
+                                case 118:
+                                    // Answers this command with a fixed result value that the
+                                    // sender can read back.
+                                    m.Result = (IntPtr)7179;
+	                                break;
+                                case 100:
+                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMSG, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    break;
+                                case 102:
+                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMHTMLNoHeaders, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    break;
+                                case 112:
+                                    AddIn.saveAttachmentsToFile(metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    break;
+                                case 104:
+                                AddIn.sendSelection(AddinModule.SelMsgType.smtDropReq, metadataStrArray[1]);
+                                    break;
+                                case 110:
+                                    // Arguments: 0=Type; 1=FolderPath; 2=EntryID; 3=SyncParams (Dus: In of uit; Administratie; Archiefsoort en/of Kenmerk)
+                                    AddIn.performMailAction((AddinModule.MailActionType)Convert.ToInt32(metadataStrArray[1]), metadataStrArray[2], metadataStrArray[3], (metadataStrArray[4] + "," + metadataStrArray[5] + "," + metadataStrArray[6] + "," + metadataStrArray[7] + "," + metadataStrArray[8]));
+                                    break;
+                                case 114: // Enable Events
+                                    AddIn.enableOOMS();
+                                    break;
+                                case 115: // Disable Events
+                                    AddIn.disableOOMS();
+                                    break;
+                                case 117: // EindeSync
+                                    break;
+                            }
+                        }
+                    }
+
+                }
+                else
+                            base.WndProc(ref m);
+        
+        } catch { }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // FrmMsgReceiver
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(160, 93);
+            this.Name = "FrmMsgReceiver";
+            this.ShowInTaskbar = false;
+            this.Text = "TelnoTiaAddinReceiver";
+            this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    }
+}
