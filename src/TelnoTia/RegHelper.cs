@@ -134,8 +134,8 @@ namespace TelnoTia
         }
 
         /// <summary>
-        /// Returns false and resets every out value to empty, 0 or false when the folder key is
-        /// missing. When a value is missing, the caller's incoming value is kept.
+        /// Returns false and resets every out value to empty, -1 (no direction) or false when the
+        /// folder key is missing. When a value is missing, the caller's incoming value is kept.
         /// </summary>
         public static bool readFolder(string folderID, ref string adminCode, ref string archiefSoort, ref int emailRichting, ref bool syncFolder)
         {
@@ -144,7 +144,7 @@ namespace TelnoTia
             {
                 adminCode = "";
                 archiefSoort = "";
-                emailRichting = 0;
+                emailRichting = -1;
                 syncFolder = false;
                 return false;
             }

@@ -4,7 +4,6 @@ using System.Text;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
-using ediMessageSenderReceiver = MessageSenderReceiver_v1.MessageSenderReceiver;
 using Redemption;
 using System.Security.AccessControl;
 using AddinExpress.MSO;
