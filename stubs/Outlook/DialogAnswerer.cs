@@ -77,8 +77,6 @@ namespace Stubs.Office
                         typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
                     else
                         print("  " + Caption(button) + " is disabled");
-                    if (button != null && button.DialogResult != DialogResult.None)
-                        form.DialogResult = button.DialogResult;
                 }
             }
         }

@@ -113,8 +113,13 @@ namespace Stubs.Office
             Root = OutlookFolder.Load(this, null, full, Path.GetFileName(full));
         }
 
+        bool loggedOn = true;
+
         /// <summary>The raw session that Redemption takes over; read late-bound by the add-in.</summary>
-        public object MAPIOBJECT { get { return this; } }
+        public object MAPIOBJECT { get { return loggedOn ? this : null; } }
+
+        /// <summary>Ends the MAPI session, as Outlook's Logoff does: MAPIOBJECT is gone.</summary>
+        public void Logoff() { loggedOn = false; }
 
         public Outlook.Folders Folders { get { return new OutlookFolders(new[] { Root }); } }
 

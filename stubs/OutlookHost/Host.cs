@@ -20,7 +20,7 @@ namespace OutlookHost
             "          controls | click <caption> [explorer|inspector|context] | menu | view | props\n" +
             "          king start | king stop | king install <version> <build> <data path> [<package>]\n" +
             "          addin install <build> <belongs to> [<test 0|1>] [<show problem folders 0|1>]\n" +
-            "          king <command>[,<text>]  (King sends a command to the add-in) | quit";
+            "          king <command>[,<text>]  (King sends a command to the add-in) | logoff | quit";
 
         public readonly OutlookApplication App;
         public readonly King King;
@@ -162,6 +162,10 @@ namespace OutlookHost
                         break;
                     case "props":
                         Print("properties closed: " + App.ShowFolderProperties(App.Explorer.Folder));
+                        break;
+                    case "logoff":
+                        App.NameSpace.Logoff();
+                        Print("MAPI session ended");
                         break;
                     case "addin":
                         King.InstallAddin(words[2], words[3], words.Length > 4 ? int.Parse(words[4]) : 0, words.Length > 5 ? int.Parse(words[5]) : 0);

@@ -28,7 +28,7 @@ namespace Redemption
         public object MAPIOBJECT
         {
             get { return store; }
-            set { store = (OutlookNameSpace)value; }
+            set { store = value as OutlookNameSpace ?? throw new COMException("MAPIOBJECT is no MAPI session", unchecked((int)0x80070057)); }
         }
 
         public RDOMail GetMessageFromID(string EntryIDMessage, object EntryIDStore, object Flags)
