@@ -21,14 +21,10 @@ namespace AddinExpress.MSO
 
     public interface IRibbonControl
     {
-        string Id { get; }
-        object Context { get; }
     }
 
     class RibbonControl : IRibbonControl
     {
-        public string Id { get; set; }
-        public object Context { get; set; }
     }
 
     public class ADXCommandBarButton : Component
@@ -132,7 +128,7 @@ namespace AddinExpress.MSO
                 Visible = () => Visible && app.MajorVersion >= (explorer ? 14 : 12) && (explorer || app.Inspector != null),
                 Enabled = () => Enabled,
                 Pressed = () => false,
-                Click = () => OnClick?.Invoke(this, new RibbonControl { Id = Id, Context = explorer ? (object)app.Explorer : app.Inspector }, false)
+                Click = () => OnClick?.Invoke(this, new RibbonControl(), false)
             });
         }
     }

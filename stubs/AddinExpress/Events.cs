@@ -31,7 +31,6 @@ namespace AddinExpress.MSO
 
     public class ADXCancelEventArgs : EventArgs
     {
-        public bool Cancel { get; set; }
     }
 
     public class ADXOutlookAppEvents : Component, IADXHostComponent

@@ -49,8 +49,6 @@ namespace Stubs.King
             proc = Receive;
         }
 
-        public bool Running { get { return hwnd != 0; } }
-
         public void Start()
         {
             if (hwnd == 0)

@@ -312,7 +312,7 @@ namespace Stubs.Office
         public object CurrentItem { get { return Item; } }
     }
 
-    public class OutlookUserProperties : Outlook.UserProperties, IEnumerable
+    public class OutlookUserProperties : Outlook.UserProperties
     {
         public readonly List<OutlookUserProperty> List = new List<OutlookUserProperty>();
 
@@ -328,8 +328,6 @@ namespace Stubs.Office
                 List.Add(p = new OutlookUserProperty { Name = Name, Owner = this, Value = "" });
             return p;
         }
-
-        public IEnumerator GetEnumerator() { return List.ToList().GetEnumerator(); }
     }
 
     public class OutlookUserProperty : Outlook.UserProperty
@@ -349,12 +347,10 @@ namespace Stubs.Office
         public string EntryID { get; set; }
         public string Subject { get; set; }
         public readonly OutlookUserProperties UserProperties = new OutlookUserProperties();
-        public int Saves;
 
         /// <summary>A new item goes to Drafts and so gets its EntryID.</summary>
         public void Save()
         {
-            Saves++;
             if (EntryID == null)
                 NameSpace.Drafts.Items.Add(this);
         }
