@@ -172,6 +172,8 @@ namespace Stubs.Office
         public readonly List<OutlookFolder> SubFolders = new List<OutlookFolder>();
         public readonly OutlookItems Items;
         public readonly OutlookView View = new OutlookView();
+        /// <summary>Why a file of this folder could not be read; Outlook then cannot open its items.</summary>
+        public Exception LoadError;
 
         public OutlookFolder(OutlookFolder parent, string name)
         {
@@ -182,7 +184,15 @@ namespace Stubs.Office
             Items = new OutlookItems(this);
         }
 
-        Outlook.Items Outlook.MAPIFolder.Items { get { return Items; } }
+        Outlook.Items Outlook.MAPIFolder.Items
+        {
+            get
+            {
+                if (LoadError != null)
+                    throw new COMException("Cannot open the folder: " + LoadError.Message);
+                return Items;
+            }
+        }
         public Outlook.Folders Folders { get { return new OutlookFolders(SubFolders); } }
 
         public static OutlookFolder Load(OutlookNameSpace ns, OutlookFolder parent, string dir, string name)
@@ -190,7 +200,13 @@ namespace Stubs.Office
             var folder = new OutlookFolder(parent, name);
             foreach (string file in Directory.GetFiles(dir, "*.msg").OrderBy(f => f, StringComparer.Ordinal))
             {
-                OutlookItem item = OutlookMail.FromMsgFile(file, ns);
+                OutlookItem item;
+                try { item = OutlookMail.FromMsgFile(file, ns); }
+                catch (Exception e)
+                {
+                    folder.LoadError = e;
+                    continue;
+                }
                 item.EntryID = OutlookNameSpace.EntryIDFor("00000000", folder.Path + "\\" + System.IO.Path.GetFileName(file));
                 folder.Items.List.Add(item);
                 item.Folder = folder;

@@ -41,13 +41,17 @@ namespace TelnoTia.Tests
         }
 
         [Fact]
-        public void NoFlaggedMailsGiveNoDataDialog()
+        public void NoFlaggedMailsGiveNoDataDialogWithProblemFolders()
         {
-            Start();
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Mailbox, "box", "Kapot"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Mailbox, "box", "Kapot", "1.msg"), "geen msg");
+            Start(showProblemFolders: 1);
             FolderSettings("Inbox", "ADM", "Inkoop", 0, true);
+            FolderSettings("Kapot", "ADM", "Inkoop", 0, true);
             Answers.Enqueue("OK");
             Run("click Synchro- niseren");
             Assert.Contains("Er zijn geen te synchroniseren gegevens.", Output.ToString());
+            Assert.Contains("De volgende folders konden niet gecontroleerd worden:\r\n  \r\n  box\\Kapot : Cannot open the folder", Output.ToString());
             Assert.Empty(Host.King.Received.Where(m => m.Command != 118));
         }
 
