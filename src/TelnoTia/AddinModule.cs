@@ -783,6 +783,8 @@ namespace TelnoTia {
                             aMail.Display(false);
                         }
                     }
+                    else
+                        err = "E-mail niet gevonden";
                 }
                 catch (Exception e) {
                     err = e.Message;
@@ -798,9 +800,10 @@ namespace TelnoTia {
                     string resp = "1";
                     if ( err != "" )
                         resp = "0";
-                    // The reply key is EntryId and FromFileName joined without a separator, since
-                    // one of them is normally empty; then "1" or "0" and the error text.
-                    msg.sendCopyDataMessage(AddinModule.olcRespondMailActie, EntryId + FromFileName + "," + resp + "," + err, 0);
+                    // The reply key is EntryId and FromFileName, with '|' for ',' as King sent it, joined
+                    // without a separator, since one of them is normally empty; then "1" or "0" and
+                    // the error text.
+                    msg.sendCopyDataMessage(AddinModule.olcRespondMailActie, EntryId + FromFileName.Replace(",", "|") + "," + resp + "," + err, 0);
                 }
             }
         } //performMailAction
@@ -815,10 +818,10 @@ namespace TelnoTia {
             foreach ( object oCurrentItem in selection ) {
                 currentItem = oCurrentItem;
                 result = itemInKing(currentItem);
-                if ( result )
-                    break;      // break from loop
                 if ( currentItem != null )
                     Marshal.ReleaseComObject(currentItem);
+                if ( result )
+                    break;      // break from loop
             }
             return result;
         } //selectionHasItemsInKing
@@ -1264,7 +1267,6 @@ namespace TelnoTia {
 
 			    // als niet alle folder properties ingevuld zijn of niet doorgaan dan er verder niet naar kijken
 	            if ( checksOk ) {
-				    disableOOMS();
 				    RDOSession session = null;
                     try {
                         if ( createRdSession(ref session) ) {
@@ -1280,7 +1282,14 @@ namespace TelnoTia {
 							    if ( !(itemInKing(aMail) && KingMeldingen.meldItemsAlInKingNogmaalsSturen()) ) {
 								    // skipInKing is false here, so "In King" is always reset to
 								    // "Sync" and the mail is always listed.
-								    msg.sendCopyDataMessage(AddinModule.olcMsgToKingClick, adminCode + "," + processItem(session, aMail, markForSync, false, emailSoort, archiefSoort), 0);
+								    string res = processItem(session, aMail, markForSync, false, emailSoort, archiefSoort);
+								    // As for a selection, the mail goes to King only while King is running. Warnings
+								    // are turned off for King and back on when the send returns 0.
+								    if ( kingLokaal ) {
+									    disableOOMS();
+									    if ( msg.sendCopyDataMessage(AddinModule.olcMsgToKingClick, adminCode + "," + res, 0) == 0 )
+										    enableOOMS();
+								    }
 							    }
 
                             }

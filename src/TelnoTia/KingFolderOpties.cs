@@ -229,7 +229,8 @@ namespace TelnoTia
 
         private void KingFolderOpties_Validated(object sender, EventArgs e)
         {
-            RegHelper.writeFolder(folderName, folderID, txtAdmin.Text, txtArchiefSoort.Text, cmbRichting.SelectedIndex, cbSync.Checked);
+            // Leaving the page writes nothing: only Apply (OK or Apply) saves, so Cancel discards
+            // the edits.
         }
 
         private void KingFolderOpties_Dirty(object sender, ADXDirtyEventArgs e)

@@ -57,7 +57,8 @@ namespace TelnoTia
 
         /// <summary>
         /// Returns DateTime.MinValue when the key is absent. When the key exists but has no
-        /// LaatsteSync value, Convert.ToDateTime(null) also gives MinValue.
+        /// LaatsteSync value, Convert.ToDateTime(null) also gives MinValue, as does a value that
+        /// does not parse.
         /// </summary>
         public static DateTime readSyncDateTime()
         {
@@ -70,8 +71,18 @@ namespace TelnoTia
             {
                 // SetValue stores a DateTime as its string form, so this parse depends on the
                 // current culture matching the one used when writing.
-                DateTime returnValue = Convert.ToDateTime(rkey.GetValue("LaatsteSync", null));
-                rkey.Close();
+                DateTime returnValue = DateTime.MinValue;
+                try
+                {
+                    returnValue = Convert.ToDateTime(rkey.GetValue("LaatsteSync", null));
+                }
+                catch (FormatException)
+                {
+                }
+                finally
+                {
+                    rkey.Close();
+                }
                 return returnValue;
             }
         }

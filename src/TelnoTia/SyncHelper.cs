@@ -215,8 +215,9 @@ namespace TelnoTia
                         { if (MI != null) Marshal.ReleaseComObject(MI); }
 
                     }
-                    // A non-mail item is not released before FindNext, which replaces the
-                    // reference.
+                    // A non-mail item is released here, before FindNext replaces the reference.
+                    else
+                        Marshal.ReleaseComObject(mailItemObj);
                     mailItemObj = folderItems.FindNext();
                 }
             }

@@ -1,6 +1,7 @@
 // Dialogs on a screen nobody sees: a WinForms timer finds each modal dialog that opens (MessageBox,
 // the folder Properties dialog), prints its title, text, fields and buttons, and answers it with the
-// lines it reads: "field=value" fills a field, any other line clicks the button of that caption.
+// lines it reads: "field=value" fills a field, any other line clicks the button of that caption. As with a
+// user's typing and clicking, the field or button takes the focus first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +63,7 @@ namespace Stubs.Office
                 print("  > " + line);
                 int eq = line.IndexOf('=');
                 Control field = eq > 0 ? controls.FirstOrDefault(c => c.Name == line.Substring(0, eq).Trim()) : null;
+                field?.Focus();
                 if (field is CheckBox cb)
                     cb.Checked = bool.Parse(line.Substring(eq + 1).Trim());
                 else if (field is ComboBox combo)
@@ -74,7 +76,10 @@ namespace Stubs.Office
                     if (button == null)
                         print("  no such field or button");
                     else if (button.Enabled)
+                    {
+                        button.Focus();
                         typeof(Button).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+                    }
                     else
                         print("  " + Caption(button) + " is disabled");
                 }

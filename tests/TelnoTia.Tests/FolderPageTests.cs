@@ -30,6 +30,18 @@ namespace TelnoTia.Tests
         }
 
         [Fact]
+        public void CancelAfterEditingKeepsStoredSettings()
+        {
+            Start();
+            FolderSettings("Inbox", "ADM", "Inkoop", 1, true);
+            Answers.Enqueue("txtArchiefSoort=Verkoop");
+            Answers.Enqueue("Cancel");
+            Run("props");
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(FolderKey("Inbox")))
+                Assert.Equal("Inkoop", key.GetValue("ArchiefSoort"));
+        }
+
+        [Fact]
         public void ApplyWithoutAdministrationStoresSyncOff()
         {
             Start();

@@ -96,6 +96,16 @@ namespace TelnoTia.Tests
 
         protected List<KingMessage> KingGot(int command) { return Host.King.Received.Where(m => m.Command == command).ToList(); }
 
+        protected bool WarningsOff
+        {
+            get
+            {
+                var manager = (AddinExpress.Outlook.SecurityManager)typeof(AddinModule)
+                    .GetField("SecurityManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Host.Addins.Single());
+                return manager.DisableOOMWarnings;
+            }
+        }
+
         protected static string Args(KingMessage m) { return m.Text.Substring(King.Guid.Length + 1); }
 
         public void Dispose()

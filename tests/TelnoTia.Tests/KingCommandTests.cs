@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using MsgKit;
 using Stubs.Office;
 using Xunit;
@@ -87,15 +86,24 @@ namespace TelnoTia.Tests
         }
 
         [Fact]
+        public void MailActionFromMsgFileWithCommaAnswersWithTheNameAsSent()
+        {
+            Mail("../offerte, klant.msg", "Offerte", "jan@klant.nl", "Jan", "piet@q.nl|Piet");
+            Start();
+            string sent = Out("offerte| klant.msg");
+            Host.King.SendCommand(110, "0,," + sent + ",1,ADM,Inkoop,K9,x");
+            Assert.Equal("RE: Offerte", ((OutlookMail)Host.App.Inspector.Item).Subject);
+            Assert.Equal(sent + ",1,", Args(KingGot(111).Single()));
+        }
+
+        [Fact]
         public void SecurityWarningsFollowCommands114And115()
         {
             Start();
-            var manager = (AddinExpress.Outlook.SecurityManager)typeof(AddinModule)
-                .GetField("SecurityManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Host.Addins.Single());
             Host.King.SendCommand(115, "");
-            Assert.True(manager.DisableOOMWarnings);
+            Assert.True(WarningsOff);
             Host.King.SendCommand(114, "");
-            Assert.False(manager.DisableOOMWarnings);
+            Assert.False(WarningsOff);
         }
 
         [Fact]

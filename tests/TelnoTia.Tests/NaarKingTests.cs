@@ -93,6 +93,19 @@ namespace TelnoTia.Tests
         }
 
         [Fact]
+        public void InspectorButtonWithKingNotRunningMarksTheMailAndLeavesWarningsOn()
+        {
+            Start(kingRunning: false);
+            FolderSettings("Inbox", "ADM", "Inkoop", 0, true);
+            Run("open 0");
+            Answers.Enqueue("OK");
+            Run("click Naar King inspector");
+            Assert.Contains("zullen bij de volgende synchronisatie naar King gestuurd worden", Output.ToString());
+            Assert.Equal("Sync", Prop(MailAt("Inbox", 0), "In King"));
+            Assert.False(WarningsOff);
+        }
+
+        [Fact]
         public void NewMailHidesInspectorCommandBarBeforeOutlook2007()
         {
             Start(version: 11);
