@@ -1161,7 +1161,7 @@ namespace TelnoTia {
                         if ( KingMeldingen.meldKingNietActiefVraagSyncFolderDoorgaan() ) {
                             syncFolder = true;
                             markForSync = true;
-                            RegHelper.writeFolder(folder.EntryID, folder.Name, adminCode, archiefSoort, emailInUit, syncFolder);
+                            RegHelper.writeFolder(folder.Name, folder.EntryID, adminCode, archiefSoort, emailInUit, syncFolder);
                         }
                         else
                             result = false;
