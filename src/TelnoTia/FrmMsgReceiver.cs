@@ -31,8 +31,8 @@ public class FrmMsgReceiver : Form
         {
         try
         {
-            // 0x4A is WM_COPYDATA. All other messages go to the base WndProc.
-            if (m.Msg == 0x4A)
+            // Only WM_COPYDATA is handled here. All other messages go to the base WndProc.
+            if (m.Msg == MsgHelper.WM_COPYDATA)
                 {
                     //CopyDataStruct received from the extension or the menu add-in
                     MsgHelper.COPYDATASTRUCT CD = new MsgHelper.COPYDATASTRUCT();
@@ -40,47 +40,47 @@ public class FrmMsgReceiver : Form
                     CD = (MsgHelper.COPYDATASTRUCT)m.GetLParam(CDType);
                     IntPtr userType = CD.dwData;
                     string receivedString = CD.lpData;
-                    // The command number is read from dwData. WParam only has to fall in the 100
-                    // to 118 range.
-                    if (((int)m.WParam) >= 100 && ((int)m.WParam) <= 118)
+                    // The command number is read from dwData. WParam only has to fall in the range
+                    // of King's commands.
+                    if (((int)m.WParam) >= AddinModule.olcRequestSaveToMsg && ((int)m.WParam) <= AddinModule.olcPing)
                     {
-                        // The string must start with this fixed GUID and be longer than it.
+                        // The string must start with COPYDATAGUID and be longer than it.
                         // Otherwise the message is ignored.
-                        if (receivedString.Length > "9613F876-C037-4B55-B10B-6B9E72714AD1".Length && receivedString.Substring(0, "9613F876-C037-4B55-B10B-6B9E72714AD1".Length) == "9613F876-C037-4B55-B10B-6B9E72714AD1")
+                        if (receivedString.Length > AddinModule.COPYDATAGUID.Length && receivedString.Substring(0, AddinModule.COPYDATAGUID.Length) == AddinModule.COPYDATAGUID)
                         {
                             // Element 0 is the GUID prefix. The cases below read fixed positions,
                             // and a short array throws an exception that the outer catch swallows.
                             string[] metadataStrArray = receivedString.Split(new[] { ',' }); // MessageParameters;
                             switch(((int)userType))
                             {
-                                case 118:
+                                case AddinModule.olcPing:
                                     // Answers this command with a fixed result value that the
                                     // sender can read back.
-                                    m.Result = (IntPtr)7179;
+                                    m.Result = (IntPtr)AddinModule.PONG;
 	                                break;
-                                case 100:
+                                case AddinModule.olcRequestSaveToMsg:
                                     AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMSG, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
                                     break;
-                                case 102:
+                                case AddinModule.olcRequestSaveToHTM:
                                     AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMHTMLNoHeaders, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
                                     break;
-                                case 112:
+                                case AddinModule.olcRequestSaveAttachments:
                                     AddIn.saveAttachmentsToFile(metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
                                     break;
-                                case 104:
+                                case AddinModule.olcRequestSelectie:
                                 AddIn.sendSelection(AddinModule.SelMsgType.smtDropReq, metadataStrArray[1]);
                                     break;
-                                case 110:
+                                case AddinModule.olcRequestMailActie:
                                     // Arguments: 0=Type; 1=FolderPath; 2=EntryID; 3=SyncParams (Dus: In of uit; Administratie; Archiefsoort en/of Kenmerk)
                                     AddIn.performMailAction((AddinModule.MailActionType)Convert.ToInt32(metadataStrArray[1]), metadataStrArray[2], metadataStrArray[3], (metadataStrArray[4] + "," + metadataStrArray[5] + "," + metadataStrArray[6] + "," + metadataStrArray[7] + "," + metadataStrArray[8]));
                                     break;
-                                case 114: // Enable Events
+                                case AddinModule.olcEnableOOMS: // Enable Events
                                     AddIn.enableOOMS();
                                     break;
-                                case 115: // Disable Events
+                                case AddinModule.olcDisableOOMS: // Disable Events
                                     AddIn.disableOOMS();
                                     break;
-                                case 117: // EindeSync
+                                case AddinModule.olcSyncFinal: // EindeSync
                                     break;
                             }
                         }

@@ -15,9 +15,9 @@ namespace TelnoTia
         public override void ProcessItemAdd(object item)
         {
             // Class is read by late binding because the added item can be of any Outlook type;
-            // only mail items (43) are handled, all others are ignored.
+            // only mail items are handled, all others are ignored.
             UInt32 itemClass = Convert.ToUInt32(item.GetType().InvokeMember("Class", System.Reflection.BindingFlags.GetProperty, null, item, null));
-            if (itemClass == 43) // olMail
+            if (itemClass == (uint)Microsoft.Office.Interop.Outlook.OlObjectClass.olMail)
             {
                 Microsoft.Office.Interop.Outlook._MailItem outlookMailItem = item as Microsoft.Office.Interop.Outlook._MailItem;
                 try

@@ -87,11 +87,11 @@ namespace TelnoTia
                 metadata = administratie + "," + sb.ToString();
 
                 AddIn.disableOOMS();
-                // The last administration is sent with command 117 and all others with 116.
+                // The last administration is sent with olcSyncFinal and all others with olcSync.
                 if (admins.IndexOf(admsList) == admins.Count - 1)
-                    AddIn.msg.sendCopyDataMessage(117, metadata, 0);
+                    AddIn.msg.sendCopyDataMessage(AddinModule.olcSyncFinal, metadata, 0);
                 else
-                    AddIn.msg.sendCopyDataMessage(116, metadata, 0);
+                    AddIn.msg.sendCopyDataMessage(AddinModule.olcSync, metadata, 0);
                 
             }
             }
