@@ -203,7 +203,7 @@ namespace TelnoTia {
             this.ContextMenuItemToggleKingKolom.ControlTag = "44620c30-b26f-4267-b833-62eb6ad0ef9a";
             this.ContextMenuItemToggleKingKolom.ImageTransparentColor = System.Drawing.Color.Transparent;
             this.ContextMenuItemToggleKingKolom.Temporary = true;
-            this.ContextMenuItemToggleKingKolom.UpdateCounter = Outlook_Versie_2003;
+            this.ContextMenuItemToggleKingKolom.UpdateCounter = 11;
             this.ContextMenuItemToggleKingKolom.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.ContextMenuItemToggleKingKolom_Click);
             // 
             // ContextMenuItemNaarKing
