@@ -65,7 +65,7 @@ namespace TelnoTia {
         private OutlookItemsEvents eventObject = null;
 
         public static string currentOptionFolderName;
-        public static string currentOptionFolderPath;
+        public static string currentOptionFolderID;
         public static string addinBuildNr;
         public static string kingBuildNr;
         public string kingAppDataPath;
@@ -427,14 +427,14 @@ namespace TelnoTia {
 
         private void olEvents_NamespaceOptionPagesAdd(object sender, object optionPages, object folder) {
             currentOptionFolderName = (folder as Outlook.MAPIFolder).Name;
-            currentOptionFolderPath = (folder as Outlook.MAPIFolder).EntryID;
+            currentOptionFolderID = (folder as Outlook.MAPIFolder).EntryID;
         } //olEvents_NamespaceOptionPagesAdd
 
         private void olEvents_InspectorActivate(object sender, object inspector, string folderName) {
             Object CurrentItem = null;
             Outlook.MailItem aMail = null;
             bool senderNameEmpty = false;
-            bool isSent = false;
+            bool isStored = false;
 
             try {
                 Outlook._Inspector insp = inspector as Outlook._Inspector;
@@ -448,7 +448,7 @@ namespace TelnoTia {
                         senderNameEmpty = (aMail.SenderName == string.Empty) || (aMail.SenderName == null);
                         // Only a stored mail has an EntryID, so "Naar King" is enabled just for
                         // mails that exist in a folder.
-                        isSent = aMail.EntryID != null;
+                        isStored = aMail.EntryID != null;
                     }
                 }
             }
@@ -467,10 +467,10 @@ namespace TelnoTia {
             if (HostMajorVersion < Outlook_Versie_2007) {
                 if (senderNameEmpty)
                     InspCmdBar.Visible = false;
-                InspCmdBtnNaarKing.Enabled = isSent;
+                InspCmdBtnNaarKing.Enabled = isStored;
             }
             else
-                RibbonButtonInspNaarKing.Enabled = isSent;
+                RibbonButtonInspNaarKing.Enabled = isStored;
         } //olEvents_InspectorActivate
 
         private void ExpCmdBtnNaarKing_Click(object sender) {
@@ -831,8 +831,8 @@ namespace TelnoTia {
             bool result = false;
             // The item class is read late-bound so that non-mail items in a selection can be
             // recognised and skipped.
-            var EntryType = Convert.ToUInt32(currentItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, currentItem, null));
-            if ( EntryType == (int) Outlook.OlObjectClass.olMail ) {
+            var itemClass = Convert.ToUInt32(currentItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, currentItem, null));
+            if ( itemClass == (int) Outlook.OlObjectClass.olMail ) {
                 try {
                     Outlook._MailItem aMail = currentItem as Outlook._MailItem;
                     Outlook.UserProperty kingProp = null;
@@ -968,8 +968,8 @@ namespace TelnoTia {
         /// </summary>
         public string processItem(RDOSession session, object oItem, bool markForSync, bool skipInKing, int emailSoort, string archiefSoort) {
             string res = "";
-            var EntryType = Convert.ToUInt32(oItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, oItem, null));
-            if ( EntryType == (int) Outlook.OlObjectClass.olMail ) {
+            var itemClass = Convert.ToUInt32(oItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, oItem, null));
+            if ( itemClass == (int) Outlook.OlObjectClass.olMail ) {
                 Outlook._MailItem aMail = oItem as Outlook._MailItem;
                 try {
                     string entryId = aMail.EntryID;
@@ -1335,13 +1335,13 @@ namespace TelnoTia {
 				return false;
 
 			// list columns 
-			var xmlloc = new XmlDocument();
+			var xmldoc = new XmlDocument();
 			XmlNodeList columns = null;
 
 			// The view XML is searched for a column whose heading is "In King"; this heading ties
 			// the check to columnKingAdd and columnKingDelete.
-			xmlloc.LoadXml(v.XML);
-			columns = xmlloc.DocumentElement.SelectNodes("column");
+			xmldoc.LoadXml(v.XML);
+			columns = xmldoc.DocumentElement.SelectNodes("column");
 			foreach ( XmlNode column in columns ) {
 				var headings = column.SelectNodes("heading");
 				foreach ( XmlNode heading in headings ) {
@@ -1363,44 +1363,44 @@ namespace TelnoTia {
             Outlook.View v = OutlookApp.ActiveExplorer().CurrentView as Outlook.View;
 
             // list columns 
-            var xmlloc = new XmlDocument();
+            var xmldoc = new XmlDocument();
 
-            XmlNode addColumn = xmlloc.CreateElement("column");
-            XmlElement addColumnAttribute = null;
+            XmlNode addColumn = xmldoc.CreateElement("column");
+            XmlElement addColumnElement = null;
 
             // <heading>In King</heading>
-            addColumnAttribute = xmlloc.CreateElement("heading");
-            addColumnAttribute.InnerText = "In King";
-            addColumn.AppendChild(addColumnAttribute);
+            addColumnElement = xmldoc.CreateElement("heading");
+            addColumnElement.InnerText = "In King";
+            addColumn.AppendChild(addColumnElement);
 
             // <prop> -- URN of property to display
             // DASL string: http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/In%20King
-            addColumnAttribute = xmlloc.CreateElement("prop");
+            addColumnElement = xmldoc.CreateElement("prop");
             // DASL name of the "In King" named property in the PS_PUBLIC_STRINGS set; the space is
             // URL-encoded. It must match the user property name used on the mails.
-            addColumnAttribute.InnerText = "http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/In%20King";
-            addColumn.AppendChild(addColumnAttribute);
+            addColumnElement.InnerText = "http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/In%20King";
+            addColumn.AppendChild(addColumnElement);
 
             // <type>string</type> -- Data type of property to be displayed
-            addColumnAttribute = xmlloc.CreateElement("type");
-            addColumnAttribute.InnerText = "string";
-            addColumn.AppendChild(addColumnAttribute);
+            addColumnElement = xmldoc.CreateElement("type");
+            addColumnElement.InnerText = "string";
+            addColumn.AppendChild(addColumnElement);
 
             // <width>48</width> -- width of column as displayed
-            addColumnAttribute = xmlloc.CreateElement("width");
-            addColumnAttribute.InnerText = "48";
-            addColumn.AppendChild(addColumnAttribute);
+            addColumnElement = xmldoc.CreateElement("width");
+            addColumnElement.InnerText = "48";
+            addColumn.AppendChild(addColumnElement);
 
             // <style> -- CSS style used to render the column
-            addColumnAttribute = xmlloc.CreateElement("style");
-            addColumnAttribute.InnerText = "padding-left:3px;;text-align:center";
-            addColumn.AppendChild(addColumnAttribute);
+            addColumnElement = xmldoc.CreateElement("style");
+            addColumnElement.InnerText = "padding-left:3px;;text-align:center";
+            addColumn.AppendChild(addColumnElement);
 
             // LoadXml replaces the document content, but addColumn was created by the same
             // document, so it can still be inserted.
-            xmlloc.LoadXml(v.XML);
+            xmldoc.LoadXml(v.XML);
             // find "after" element for insert
-            XmlNodeList columns = xmlloc.DocumentElement.ChildNodes;
+            XmlNodeList columns = xmldoc.DocumentElement.ChildNodes;
             XmlNode afterColumn = null;
             // The new column goes after the last existing column. With no columns afterColumn
             // stays null, and InsertAfter then places it first.
@@ -1409,9 +1409,9 @@ namespace TelnoTia {
                     afterColumn = column;
             }
             // column will be inserted after "afterColumn"
-            xmlloc.DocumentElement.InsertAfter(addColumn, afterColumn);
+            xmldoc.DocumentElement.InsertAfter(addColumn, afterColumn);
             // Save the new view definition.
-            v.XML = xmlloc.InnerXml;
+            v.XML = xmldoc.InnerXml;
             // Save the view.
             v.Save();
 
@@ -1477,8 +1477,8 @@ namespace TelnoTia {
             Outlook.MAPIFolder folder = exp.CurrentFolder;
             try {
                 foreach ( object oItem in folder.Items ) {
-                    var EntryType = Convert.ToUInt32(oItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, oItem, null));
-                    if ( EntryType == (int) Outlook.OlObjectClass.olMail ) {
+                    var itemClass = Convert.ToUInt32(oItem.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, oItem, null));
+                    if ( itemClass == (int) Outlook.OlObjectClass.olMail ) {
                         Outlook._MailItem aMail = null;
                         try {
                             aMail = oItem as Outlook._MailItem;
@@ -1505,8 +1505,8 @@ namespace TelnoTia {
 
         private void olEvents_ItemSend(object sender, ADXOlItemSendEventArgs e) {
             Outlook.UserProperty p=null;
-            var EntryType = Convert.ToUInt32(e.Item.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, e.Item, null));
-            if ( EntryType == (int) Outlook.OlObjectClass.olMail ) {
+            var itemClass = Convert.ToUInt32(e.Item.GetType().InvokeMember("Class", BindingFlags.GetProperty, null, e.Item, null));
+            if ( itemClass == (int) Outlook.OlObjectClass.olMail ) {
                 Outlook._MailItem aMail = e.Item as Outlook._MailItem;
                 try {
                     // The sync parameters are handed to SentHelper keyed by subject and body, then

@@ -50,7 +50,7 @@ public class FrmMsgReceiver : Form
                         {
                             // Element 0 is the GUID prefix. The cases below read fixed positions,
                             // and a short array throws an exception that the outer catch swallows.
-                            string[] metadataStrArray = receivedString.Split(new[] { ',' }); // MessageParameters;
+                            string[] messageParameters = receivedString.Split(new[] { ',' });
                             switch(((int)userType))
                             {
                                 case AddinModule.olcPing:
@@ -59,20 +59,20 @@ public class FrmMsgReceiver : Form
                                     m.Result = (IntPtr)AddinModule.PONG;
 	                                break;
                                 case AddinModule.olcRequestSaveToMsg:
-                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMSG, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMSG, messageParameters[1], messageParameters[2], messageParameters[3], messageParameters[4]);
                                     break;
                                 case AddinModule.olcRequestSaveToHTM:
-                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMHTMLNoHeaders, metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    AddIn.saveMailToFile(Redemption.rdoSaveAsType.olMHTMLNoHeaders, messageParameters[1], messageParameters[2], messageParameters[3], messageParameters[4]);
                                     break;
                                 case AddinModule.olcRequestSaveAttachments:
-                                    AddIn.saveAttachmentsToFile(metadataStrArray[1], metadataStrArray[2], metadataStrArray[3], metadataStrArray[4]);
+                                    AddIn.saveAttachmentsToFile(messageParameters[1], messageParameters[2], messageParameters[3], messageParameters[4]);
                                     break;
                                 case AddinModule.olcRequestSelectie:
-                                AddIn.sendSelection(AddinModule.SelMsgType.smtDropReq, metadataStrArray[1]);
+                                AddIn.sendSelection(AddinModule.SelMsgType.smtDropReq, messageParameters[1]);
                                     break;
                                 case AddinModule.olcRequestMailActie:
                                     // Arguments: 0=Type; 1=FolderPath; 2=EntryID; 3=SyncParams (Dus: In of uit; Administratie; Archiefsoort en/of Kenmerk)
-                                    AddIn.performMailAction((AddinModule.MailActionType)Convert.ToInt32(metadataStrArray[1]), metadataStrArray[2], metadataStrArray[3], (metadataStrArray[4] + "," + metadataStrArray[5] + "," + metadataStrArray[6] + "," + metadataStrArray[7] + "," + metadataStrArray[8]));
+                                    AddIn.performMailAction((AddinModule.MailActionType)Convert.ToInt32(messageParameters[1]), messageParameters[2], messageParameters[3], (messageParameters[4] + "," + messageParameters[5] + "," + messageParameters[6] + "," + messageParameters[7] + "," + messageParameters[8]));
                                     break;
                                 case AddinModule.olcEnableOOMS: // Enable Events
                                     AddIn.enableOOMS();

@@ -194,10 +194,10 @@ namespace TelnoTia
         private void KingFolderOpties_Load(object sender, EventArgs e)
         {
 
-            // The folder name and path are read from static fields on AddinModule, which must be
+            // The folder name and EntryID are read from static fields on AddinModule, which must be
             // set before the page loads.
             folderName = AddinModule.currentOptionFolderName;
-            folderID = AddinModule.currentOptionFolderPath;
+            folderID = AddinModule.currentOptionFolderID;
 
             lblKing.Text = "King opties voor " + folderName;
 

@@ -47,11 +47,11 @@ namespace TelnoTia
             {
                 // The name comes from BehoortBij, so the package root depends on what the
                 // installer wrote there.
-                string WorkingPath = testPakket(readAddInInstalledFor());
-                if (WorkingPath == "")
+                string pakketPath = testPakket(readAddInInstalledFor());
+                if (pakketPath == "")
                     return "";
                 else
-                    return WorkingPath + @"\";
+                    return pakketPath + @"\";
             }
         }
 

@@ -31,14 +31,14 @@ namespace TelnoTia
         /// </summary>
         public bool getKingSyncParams(Microsoft.Office.Interop.Outlook._MailItem aMail, ref string syncParams)
         {
-                foreach (SentItemStruct tempReg in ListSent)
+                foreach (SentItemStruct sentItem in ListSent)
                 {
-                    if ((tempReg.Body == aMail.Body) && (tempReg.Subject == aMail.Subject))
+                    if ((sentItem.Body == aMail.Body) && (sentItem.Subject == aMail.Subject))
                     {
-                        syncParams = tempReg.KingSyncParams;
+                        syncParams = sentItem.KingSyncParams;
                         // Removing the entry while looping is allowed here only because the method
                         // returns right after.
-                        ListSent.Remove(tempReg);
+                        ListSent.Remove(sentItem);
                         return true;
                     }
                 }

@@ -202,9 +202,9 @@ namespace TelnoTia
                 {
                     // Class is read by late binding because the item found may be of any Outlook
                     // item type.
-                    uint messageClass = Convert.ToUInt32(mailItemObj.GetType().InvokeMember("Class", System.Reflection.BindingFlags.GetProperty, null /*The binder*/, mailItemObj, null));
+                    uint itemClass = Convert.ToUInt32(mailItemObj.GetType().InvokeMember("Class", System.Reflection.BindingFlags.GetProperty, null /*The binder*/, mailItemObj, null));
                     // Test if its a regular msg (email)
-                    if (messageClass == (uint)Outlook.OlObjectClass.olMail)
+                    if (itemClass == (uint)Outlook.OlObjectClass.olMail)
                     {
                         Outlook.MailItem MI = mailItemObj as Outlook.MailItem;
                         try
