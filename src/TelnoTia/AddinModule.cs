@@ -530,8 +530,8 @@ namespace TelnoTia {
         private void InspNaarKingClick() {
             // Assumes an inspector is active; the item it shows is released after the click is
             // handled.
-            Outlook.Inspector inspector = OutlookApp.ActiveInspector() as Outlook.Inspector;
-            object currentItem = (inspector as Outlook._Inspector).CurrentItem;
+            Outlook.Inspector inspector = OutlookApp.ActiveInspector();
+            object currentItem = inspector.CurrentItem;
 
             try {
                 singleItemClick(currentItem);
@@ -553,7 +553,7 @@ namespace TelnoTia {
             Outlook.NameSpace oNameSpace = null;
             try {
                 session = RedemptionLoader.new_RDOSession();
-                oNameSpace = OutlookApp.Session as Outlook.NameSpace;
+                oNameSpace = OutlookApp.Session;
                 session.MAPIOBJECT = OLLateBoundPropertyGetHelper(oNameSpace, "MAPIOBJECT");
                 return session != null;
             }
@@ -778,8 +778,7 @@ namespace TelnoTia {
                             // The mail must be saved first: only a saved item has an EntryID, and
                             // Outlook needs that EntryID to open it for display.
                             rdMailResult.Save();
-                            string NewEntryId = rdMailResult.EntryID;
-                            aMail = OutlookApp.Session.GetItemFromID(NewEntryId, Type.Missing) as Outlook.MailItem;
+                            aMail = OutlookApp.Session.GetItemFromID(rdMailResult.EntryID, Type.Missing) as Outlook.MailItem;
                             aMail.Display(false);
                         }
                     }
@@ -814,9 +813,7 @@ namespace TelnoTia {
         /// </summary>
         public bool selectionHasItemsInKing(Outlook.Selection selection) {
             bool result = false;
-            object currentItem;
-            foreach ( object oCurrentItem in selection ) {
-                currentItem = oCurrentItem;
+            foreach ( object currentItem in selection ) {
                 result = itemInKing(currentItem);
                 if ( currentItem != null )
                     Marshal.ReleaseComObject(currentItem);
@@ -882,7 +879,7 @@ namespace TelnoTia {
                 Outlook.Selection selection = null;
 
                 try {
-                    exp = OutlookApp.ActiveExplorer() as Outlook.Explorer;
+                    exp = OutlookApp.ActiveExplorer();
                     selection = exp.Selection;
                     folderId = exp.CurrentFolder.EntryID;
                     folderName = exp.CurrentFolder.Name;
@@ -1003,7 +1000,7 @@ namespace TelnoTia {
 
             RDOMail rdMail = null;
             try {
-                aEntryID = Convert.ToString(aMail.EntryID);
+                aEntryID = aMail.EntryID;
                 if ( getRDOMail(rdSession, ref rdMail, aEntryID,"") ) {
                     try {
                         // For Exchange senders the SMTP address is preferred. An address
@@ -1143,7 +1140,7 @@ namespace TelnoTia {
 
             // Fills adminCode, archiefSoort, emailInUit and syncFolder from the registry entry of
             // the folder.
-            bool existKingFolder = RegHelper.readFolder(folder.EntryID, ref adminCode, ref archiefSoort, ref emailInUit, ref syncFolder);
+            RegHelper.readFolder(folder.EntryID, ref adminCode, ref archiefSoort, ref emailInUit, ref syncFolder);
 
             if ( adminCode == "" || archiefSoort == ""  ) {
                 KingMeldingen.meldFolderSettingsLeeg();
@@ -1236,7 +1233,7 @@ namespace TelnoTia {
 		    bool checksOk = true;
 
 		    // check of alle properties ingevuld zijn
-            bool existKingFolder = RegHelper.readFolder(folder.EntryID, ref adminCode, ref archiefSoort, ref emailSoort, ref syncFolder);
+            RegHelper.readFolder(folder.EntryID, ref adminCode, ref archiefSoort, ref emailSoort, ref syncFolder);
 
             try {
                 if ( adminCode == "" || archiefSoort == "" ) {
@@ -1274,7 +1271,7 @@ namespace TelnoTia {
 						    // the store by EntryID. The outer finally releases this new reference.
 						    if ( aMail!=null )
 							    Marshal.ReleaseComObject(aMail);
-						    Outlook.NameSpace oNameSpace = (OutlookApp as Outlook.Application).Session;
+						    Outlook.NameSpace oNameSpace = OutlookApp.Session;
                             try {
 							    aMail = oNameSpace.GetItemFromID(aEntryID, System.Reflection.Missing.Value) as Outlook._MailItem;
 							    // The mail is sent unless it is already in King and the user's
@@ -1473,7 +1470,7 @@ namespace TelnoTia {
         /// saves the mail.
         /// </summary>
         private void removeAllKingPropsFromFolderMail() {
-            Outlook.Explorer exp = OutlookApp.ActiveExplorer() as Outlook.Explorer;
+            Outlook.Explorer exp = OutlookApp.ActiveExplorer();
             Outlook.MAPIFolder folder = exp.CurrentFolder;
             try {
                 foreach ( object oItem in folder.Items ) {

@@ -35,10 +35,7 @@ public class FrmMsgReceiver : Form
             if (m.Msg == MsgHelper.WM_COPYDATA)
                 {
                     //CopyDataStruct received from the extension or the menu add-in
-                    MsgHelper.COPYDATASTRUCT CD = new MsgHelper.COPYDATASTRUCT();
-                    Type CDType = CD.GetType();
-                    CD = (MsgHelper.COPYDATASTRUCT)m.GetLParam(CDType);
-                    IntPtr userType = CD.dwData;
+                    MsgHelper.COPYDATASTRUCT CD = (MsgHelper.COPYDATASTRUCT)m.GetLParam(typeof(MsgHelper.COPYDATASTRUCT));
                     string receivedString = CD.lpData;
                     // The command number is read from dwData. WParam only has to fall in the range
                     // of King's commands.
@@ -51,7 +48,7 @@ public class FrmMsgReceiver : Form
                             // Element 0 is the GUID prefix. The cases below read fixed positions,
                             // and a short array throws an exception that the outer catch swallows.
                             string[] messageParameters = receivedString.Split(new[] { ',' });
-                            switch(((int)userType))
+                            switch((int)CD.dwData)
                             {
                                 case AddinModule.olcPing:
                                     // Answers this command with a fixed result value that the
