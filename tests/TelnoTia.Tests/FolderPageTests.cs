@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Job 5: the "King opties" folder property page.</summary>
+    /// <summary>The "King opties" folder property page.</summary>
     public class FolderPageTests : HostTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Jobs 9 and 10: King's commands to the receiver window, and the error log.</summary>
+    /// <summary>King's commands to the receiver window, and the error log.</summary>
     public class KingCommandTests : HostTest
     {
         string Out(string name) { return Path.Combine(Mailbox, name); }

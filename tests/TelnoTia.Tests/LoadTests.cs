@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Job 1: register, load, initialize, startup and shutdown.</summary>
+    /// <summary>Register, load, initialize, startup and shutdown.</summary>
     public class LoadTests : HostTest
     {
         const string Key = @"Software\Microsoft\Office\Outlook\Addins\TelnoTia.AddinModule";

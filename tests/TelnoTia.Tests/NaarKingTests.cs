@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Jobs 2 and 3: "Naar King" on the explorer selection and on an open mail.</summary>
+    /// <summary>"Naar King" on the explorer selection and on an open mail.</summary>
     public class NaarKingTests : HostTest
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Job 8: a mail sent from a King reply reaches King.</summary>
+    /// <summary>A mail sent from a King reply reaches King.</summary>
     public class SentMailTests : HostTest
     {
         [Fact]

@@ -5,7 +5,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Job 4: "Synchroniseren" over every sync folder.</summary>
+    /// <summary>"Synchroniseren" over every sync folder.</summary>
     public class SyncTests : HostTest
     {
         void Flag(OutlookItem item)

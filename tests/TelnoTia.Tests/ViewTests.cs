@@ -6,7 +6,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace TelnoTia.Tests
 {
-    /// <summary>Jobs 6 and 7: "Toon King kolom" and "Test - Uit King".</summary>
+    /// <summary>"Toon King kolom" and "Test - Uit King".</summary>
     public class ViewTests : HostTest
     {
         int KingColumns() { return Regex.Matches(Folder("Inbox").View.SavedXML ?? "", "<heading>In King</heading>").Count; }
