@@ -68,7 +68,7 @@ public class FrmMsgReceiver : Form
                                 AddIn.sendSelection(AddinModule.SelMsgType.smtDropReq, messageParameters[1]);
                                     break;
                                 case AddinModule.olcRequestMailActie:
-                                    // Arguments: 0=Type; 1=FolderPath; 2=EntryID; 3=SyncParams (Dus: In of uit; Administratie; Archiefsoort en/of Kenmerk)
+                                    // Arguments: 1=Type; 2=EntryID; 3=.msg file name; 4 to 8=SyncParams (Dus: In of uit; Administratie; Archiefsoort en/of Kenmerk)
                                     AddIn.performMailAction((AddinModule.MailActionType)Convert.ToInt32(messageParameters[1]), messageParameters[2], messageParameters[3], (messageParameters[4] + "," + messageParameters[5] + "," + messageParameters[6] + "," + messageParameters[7] + "," + messageParameters[8]));
                                     break;
                                 case AddinModule.olcEnableOOMS: // Enable Events
